@@ -9,9 +9,9 @@ using Siemens.Engineering.Library;
 using Siemens.Engineering.Library.MasterCopies;
 using tiaOpennessLib.Types;
 using tiaOpennessLib.Types.S120System;
-using tiaOpennessLib.Enum.S120;
-using tiaOpennessLib.Enum.TIA;
-using tiaOpennessLib.Enum.Axis;
+using static tiaOpennessLib.Enum.S120;
+using static tiaOpennessLib.Enum.TIA;
+using static tiaOpennessLib.Enum.Axis;
 using tiaOpennessLib.SelectionData;
 
 namespace tiaOpennessLib

@@ -1,6 +1,6 @@
 using MVVMLib.Models;
 using System.Collections.Generic;
-using tiaOpennessLib.Enum.TIA;
+using static tiaOpennessLib.Enum.TIA;
 
 namespace tiaOpennessLib.SelectionData
 {

@@ -1,7 +1,7 @@
 using MVVMLib.Models;
 using System.Collections.Generic;
 using System.Linq;
-using tiaOpennessLib.Enum.TIA;
+using static tiaOpennessLib.Enum.TIA;
 using tiaOpennessLib.Types;
 
 namespace tiaOpennessLib.SelectionData

@@ -2,8 +2,8 @@ using MVVMLib.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using tiaOpennessLib.Enum.TIA;
-using tiaOpennessLib.Enum.V90;
+using static tiaOpennessLib.Enum.TIA;
+using static tiaOpennessLib.Enum.V90;
 using tiaOpennessLib.Types;
 
 namespace tiaOpennessLib.SelectionData

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using tiaOpennessLib.Enum.TIA;
+using static tiaOpennessLib.Enum.TIA;
 
 namespace tiaOpennessLib.Types
 {

@@ -1,5 +1,5 @@
 using System;
-using tiaOpennessLib.Enum.Axis;
+using static tiaOpennessLib.Enum.Axis;
 
 namespace tiaOpennessLib.Types
 {

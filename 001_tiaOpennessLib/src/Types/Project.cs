@@ -1,5 +1,5 @@
 using System;
-using tiaOpennessLib.Enum.TIA;
+using static tiaOpennessLib.Enum.TIA;
 using System.Linq;
 
 namespace tiaOpennessLib.Types
@@ -19,14 +19,14 @@ namespace tiaOpennessLib.Types
         }
 
         /// <summary>
-        /// Every version other than v14 maps to the ".ap15" extension.
+        /// V14SP1 maps to ".ap14"; every other version maps to ".ap15".
         /// </summary>
         public string GetFiletypeExtenstion(Versions tiaPortalVersion)
         {
             string output = string.Empty;
             switch (tiaPortalVersion)
             {
-                case tiaOpennessLib.Enum.TIA.Versions.v14:
+                case tiaOpennessLib.Enum.TIA.Versions.V14SP1:
                     {
                         output = ".ap14";
                         break;

@@ -19,6 +19,7 @@ namespace tiaOpennessLib.Types
         public S120DriveSystem(int driveNumber = 1)
         {
             controlUnit.name = "Drive_" + driveNumber.ToString();
+            controlUnit.profinetName = controlUnit.name.ToLower();
         }
 
         public void CreateLineModule()

@@ -5,9 +5,9 @@ using System.Collections.Generic;
 using Siemens.Engineering;
 using Siemens.Engineering.HW;
 using Siemens.Engineering.Library;
-using tiaOpennessLib.Enum.TIA;
-using tiaOpennessLib.Enum.Axis;
-using tiaOpennessLib.Enum.S120;
+using static tiaOpennessLib.Enum.TIA;
+using static tiaOpennessLib.Enum.Axis;
+using static tiaOpennessLib.Enum.S120;
 using tiaOpennessLib.Types.S120System;
 
 namespace tiaOpennessLib.Types
