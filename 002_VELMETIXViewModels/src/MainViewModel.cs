@@ -56,7 +56,7 @@ namespace VELMETIX.ViewModels
         private Boolean _includeDemoRigHmiMappingFunction;
 
         // Build Page
-        private Types.Build _build;
+        private tiaOpennessLib.Build _build;
         /// <summary>
         /// Created inline because the constructor calls statusBar.Set before anything else.
         /// </summary>
@@ -100,11 +100,11 @@ namespace VELMETIX.ViewModels
         private int _v90Count = 1;
         private string _v90Name = "Drive_1";
         private IList<ComboBoxItem> _v90DeviceTypeSelections;                           // bound to v90DeviceTypeSelection
-        private Enum.V90.CommsType _v90DeviceType = Enum.V90.CommsType.IS_CBE20;
+        private Enum.V90.CommsType _v90DeviceType = Enum.V90.CommsType.Profinet;
         private IList<ComboBoxItem> _v90AxisControlTypeSelections;                      // bound to v90AxisControlTypeSelection
-        private Enum.Axis.ControlType _v90AxisControlType = Enum.Axis.ControlType.TECH_OBJECT;
+        private Enum.Axis.ControlType _v90AxisControlType = Enum.Axis.ControlType.TechnologyObject;
         private IList<ComboBoxItem> _v90AxisTypeSelections;                             // bound to v90AxisTypeSelection
-        private Enum.Axis.AxisType _v90AxisType = Enum.Axis.AxisType.POSITION;
+        private Enum.Axis.AxisType _v90AxisType = Enum.Axis.AxisType.Position;
         private Boolean _virtualAxisSelection = false;                                  // bound to virtualAxisSelectionCb
         private Boolean _virtualAxisSelectionVisible = true;                            // bound to virtualAxisSelectionPanel
         private IList<ListBoxItem> _v90Selections;                                      // bound to v90SelectionCb
@@ -219,7 +219,7 @@ namespace VELMETIX.ViewModels
         }
 
         // Build
-        public Types.Build build
+        public tiaOpennessLib.Build build
         {
             get { return _build; }
             set
@@ -237,7 +237,7 @@ namespace VELMETIX.ViewModels
             // Fixed and getter-only. The constructor passes it to AssemblyResolve before system
             // exists, and the setters use it for every selection-data lookup.
             get;
-        } = Enum.TIA.Versions.V17;
+        } = Enum.TIA.Versions.V15;
 
 
         // Status bar
@@ -526,14 +526,14 @@ namespace VELMETIX.ViewModels
                  // firmware list and keeps the version just loaded if the list has it; otherwise
                  // it picks the last entry and writes that into the drive.
                  v90OrderNo = system.v90[selectedV90Index - 1].orderNo;
-                 virtualAxisSelectionVisible = v90AxisControlType == Enum.Axis.ControlType.TECH_OBJECT;
-                 v90SelectionVisible = !virtualAxisSelection && v90AxisControlType != Enum.Axis.ControlType.FUNCTION_BLOCK;
-                 encoderSelectionVisible = v90AxisType != Enum.Axis.AxisType.SPEED && v90AxisControlType != Enum.Axis.ControlType.FUNCTION_BLOCK;
+                 virtualAxisSelectionVisible = v90AxisControlType == Enum.Axis.ControlType.TechnologyObject;
+                 v90SelectionVisible = !virtualAxisSelection && v90AxisControlType != Enum.Axis.ControlType.FunctionBlock;
+                 encoderSelectionVisible = v90AxisType != Enum.Axis.AxisType.Speed && v90AxisControlType != Enum.Axis.ControlType.FunctionBlock;
                  v90EncoderType = system.v90[selectedV90Index - 1].encoderType;
 
                 // There is one control type for all drives, so a drive's isGsd flag is stamped
                 // from it each time that drive is selected.
-                system.v90[selectedV90Index - 1].isGsd = _v90AxisControlType == Enum.Axis.ControlType.FUNCTION_BLOCK;
+                system.v90[selectedV90Index - 1].isGsd = _v90AxisControlType == Enum.Axis.ControlType.FunctionBlock;
             }
         }
         public int v90Count
@@ -572,11 +572,11 @@ namespace VELMETIX.ViewModels
                 // Update available axis control types and axis types based on the device selection
                 v90AxisControlTypeSelections = GetAxisControlTypesFilteredByDeviceType(_v90DeviceType);
 
-                // A NOT_PN_CBE20 drive cannot take TECH_OBJECT control, so that choice falls back
-                // to FUNCTION_BLOCK. Setting it runs the control-type cascade: axis types, virtual
+                // A PulseTrainOutput drive cannot take TechnologyObject control, so that choice falls
+                // back to FunctionBlock. Setting it runs the control-type cascade: axis types, virtual
                 // axis, visibility and PLC type.
-                if (_v90DeviceType == Enum.V90.CommsType.NOT_PN_CBE20 && oldValue == Enum.Axis.ControlType.TECH_OBJECT) // if v90 doesnt have the capability for tech objects
-                    v90AxisControlType = Enum.Axis.ControlType.FUNCTION_BLOCK;
+                if (_v90DeviceType == Enum.V90.CommsType.PulseTrainOutput && oldValue == Enum.Axis.ControlType.TechnologyObject) // if v90 doesnt have the capability for tech objects
+                    v90AxisControlType = Enum.Axis.ControlType.FunctionBlock;
                 else
                     v90AxisControlType = oldValue;
             }
@@ -603,44 +603,44 @@ namespace VELMETIX.ViewModels
                 // Update available axis types based on the control type selection
                 Enum.Axis.AxisType oldV90AxisType = v90AxisType;
                 v90AxisTypeSelections = GetAxisTypesFilteredByControlType(_v90AxisControlType);
-                // SYNCHRONOUS is not offered under FUNCTION_BLOCK (see the info text below), so it
-                // falls back to POSITION. Any other axis type is kept.
-                if (oldV90AxisType == Enum.Axis.AxisType.SYNCHRONOUS && (_v90AxisControlType == Enum.Axis.ControlType.FUNCTION_BLOCK))
-                    v90AxisType = Enum.Axis.AxisType.POSITION; // default axis type
+                // Synchronous is not offered under FunctionBlock (see the info text below), so it
+                // falls back to Position. Any other axis type is kept.
+                if (oldV90AxisType == Enum.Axis.AxisType.Synchronous && (_v90AxisControlType == Enum.Axis.ControlType.FunctionBlock))
+                    v90AxisType = Enum.Axis.AxisType.Position; // default axis type
                 else
                     v90AxisType = oldV90AxisType;
 
                 // Disable virtual axis checkbox and slect the one you've picked if tech object is the control type
-                if (_v90AxisControlType == Enum.Axis.ControlType.FUNCTION_BLOCK)
+                if (_v90AxisControlType == Enum.Axis.ControlType.FunctionBlock)
                     virtualAxisSelection = false;
 
                 // ALL VIRTUAL AXIS STUFF ONLY RELEVANT IF TO CONTROL TYPE SELECTED
-                virtualAxisSelectionVisible = _v90AxisControlType == Enum.Axis.ControlType.TECH_OBJECT;
+                virtualAxisSelectionVisible = _v90AxisControlType == Enum.Axis.ControlType.TechnologyObject;
                 // Evaluated after virtualAxisSelection may have been cleared above, so the drive
-                // selection panel reappears when switching to FUNCTION_BLOCK.
-                v90SelectionVisible = !virtualAxisSelection && _v90AxisControlType != Enum.Axis.ControlType.FUNCTION_BLOCK;
-                encoderSelectionVisible = v90AxisType != Enum.Axis.AxisType.SPEED && _v90AxisControlType != Enum.Axis.ControlType.FUNCTION_BLOCK;
-                plcTypeSelectionVisible = _v90AxisControlType == Enum.Axis.ControlType.FUNCTION_BLOCK;
+                // selection panel reappears when switching to FunctionBlock.
+                v90SelectionVisible = !virtualAxisSelection && _v90AxisControlType != Enum.Axis.ControlType.FunctionBlock;
+                encoderSelectionVisible = v90AxisType != Enum.Axis.AxisType.Speed && _v90AxisControlType != Enum.Axis.ControlType.FunctionBlock;
+                plcTypeSelectionVisible = _v90AxisControlType == Enum.Axis.ControlType.FunctionBlock;
 
-                // TECH_OBJECT supports only S7-1500. Switching the type runs the plcType setter,
+                // TechnologyObject supports only S7-1500. Switching the type runs the plcType setter,
                 // which resets the order number to the first S7-1500 entry and reselects the
                 // firmware.
-                if (_v90AxisControlType == Enum.Axis.ControlType.TECH_OBJECT)
+                if (_v90AxisControlType == Enum.Axis.ControlType.TechnologyObject)
                     plcType = Enum.PLC.PLCType.S71500;
 
                 // Only the selected drive is updated here; other drives get the flag when they are
                 // next selected.
-                system.v90[selectedV90Index - 1].isGsd = _v90AxisControlType == Enum.Axis.ControlType.FUNCTION_BLOCK;
+                system.v90[selectedV90Index - 1].isGsd = _v90AxisControlType == Enum.Axis.ControlType.FunctionBlock;
 
                 // Specific item information text
                 switch (_v90AxisControlType)
                 {
-                    case Enum.Axis.ControlType.TECH_OBJECT:
+                    case Enum.Axis.ControlType.TechnologyObject:
                         // Same text as the initial value of _axisControlTypeInfo; change both
                         // together.
                         axisControlTypeInfo = "You have chosen Technology Object control.\n\nAvailable PLC selection:\n    - S7-1500\n\nAvailable axis types:\n    - Speed\n    - Position\n    - Synchronous\n    - Virtual\n\nRequires isochronous Profinet and more PLC CPU\nprocessing power.";
                         break;
-                    case Enum.Axis.ControlType.FUNCTION_BLOCK:
+                    case Enum.Axis.ControlType.FunctionBlock:
                         axisControlTypeInfo = "You have chosen function block control.\n\nAvailable PLC selection:\n    - S7-1200\n    - S7-1500\n\nAvailable axis types:\n    - Speed\n    - Position\n\nV90s must be commissioned seperately via V-ASSISTANT.";
                         break;
                     default:
@@ -671,7 +671,7 @@ namespace VELMETIX.ViewModels
                 system.v90[selectedV90Index - 1].axisType = _v90AxisType;
 
                 // Encoder config only relevant if its not a speed axis or a GSD axis
-                encoderSelectionVisible = ((_v90AxisType != Enum.Axis.AxisType.SPEED) && v90AxisControlType != Enum.Axis.ControlType.FUNCTION_BLOCK);
+                encoderSelectionVisible = ((_v90AxisType != Enum.Axis.AxisType.Speed) && v90AxisControlType != Enum.Axis.ControlType.FunctionBlock);
             }
         }
         public string v90Name
@@ -696,7 +696,7 @@ namespace VELMETIX.ViewModels
                 this.RaisePropertyChanged("virtualAxisSelection");
 
                 system.v90[selectedV90Index - 1].virtualAxis = _virtualAxisSelection;
-                v90SelectionVisible = !virtualAxisSelection && v90AxisControlType != Enum.Axis.ControlType.FUNCTION_BLOCK;
+                v90SelectionVisible = !virtualAxisSelection && v90AxisControlType != Enum.Axis.ControlType.FunctionBlock;
             }
         }
         public Boolean virtualAxisSelectionVisible
@@ -992,7 +992,7 @@ namespace VELMETIX.ViewModels
         private void BuildProjectCommand_Executed(object sender, EventArgs e)
         {
             // Create new build
-            build = new Types.Build(system.project.name);
+            build = new tiaOpennessLib.Build(system.project.name);
 
             // Validate fields
             UiFieldValidation();
@@ -1014,7 +1014,7 @@ namespace VELMETIX.ViewModels
             build.bgWorker.WorkerReportsProgress = true;
             build.bgWorker.WorkerSupportsCancellation = true;
 
-            build.SetState(Types.Build.BuildState.IS_READY, this.statusBar);
+            build.SetState(tiaOpennessLib.Build.BuildState.NotStarted, this.statusBar);
             build.log.Add("Build started");
             progressBarStyle = "ProgressBar";
 
@@ -1152,17 +1152,17 @@ namespace VELMETIX.ViewModels
             // -----------------------------------------------------------------------
             // Get permission from TIA Portal
             // -----------------------------------------------------------------------
-            build.SetState(Types.Build.BuildState.BUSY_BUILDING, this.statusBar);
+            build.SetState(tiaOpennessLib.Build.BuildState.WaitingForPermission, this.statusBar);
             build.log.Add("Awaiting permission from TIA Portal... ", true);
             // Only creating the TIA Portal instance is guarded. Its failure sets e.Cancel, so
             // completion takes the cancelled branch, which logs "Build cancelled" and sets
-            // CANCELLED after the ERROR state set here.
+            // Cancelled after the Failed state set here.
             try
             {
                 system.CreateTiaPortalInstance(showTiaPortalUiDuringBuild);
 
                 //Update building log asynchronously
-                build.SetState(Types.Build.BuildState.IS_READY, this.statusBar);
+                build.SetState(tiaOpennessLib.Build.BuildState.Building, this.statusBar);
                 build.log.Add("Permission granted");
 
                 // Progress
@@ -1170,7 +1170,7 @@ namespace VELMETIX.ViewModels
             }
             catch (Exception)
             {
-                build.SetState(Types.Build.BuildState.ERROR, this.statusBar);
+                build.SetState(tiaOpennessLib.Build.BuildState.Failed, this.statusBar);
                 build.log.Add("Permission denied");
 
                 // Trigger completion with cancel arg TRUE
@@ -1205,9 +1205,9 @@ namespace VELMETIX.ViewModels
 
                 // We need to network the plc first.
                 exclusiveAccess.Text = "Networking PLC...";
-                // The flag is true only for TECH_OBJECT, which the info text says needs
+                // The flag is true only for TechnologyObject, which the info text says needs
                 // isochronous Profinet.
-                system.NetworkPlc(showTiaPortalUiDuringBuild, v90AxisControlType == Enum.Axis.ControlType.TECH_OBJECT);
+                system.NetworkPlc(showTiaPortalUiDuringBuild, v90AxisControlType == Enum.Axis.ControlType.TechnologyObject);
 
                 exclusiveAccess.Text = "Networking V90s...";
                 system.NetworkPlcAndV90s();
@@ -1222,7 +1222,7 @@ namespace VELMETIX.ViewModels
                 // creation but still saves.
                 switch (v90AxisControlType)
                 {
-                    case Enum.Axis.ControlType.TECH_OBJECT:
+                    case Enum.Axis.ControlType.TechnologyObject:
                         // progress
                         exclusiveAccess.Text = "Creating technology objects...";
                         system.CreateV90TechnologyObjects(tiaPortalVersion);
@@ -1243,7 +1243,7 @@ namespace VELMETIX.ViewModels
                         // Progress
                         build.Update("create TO function blocks");
                         break;
-                    case Enum.Axis.ControlType.FUNCTION_BLOCK: // GSD Control
+                    case Enum.Axis.ControlType.FunctionBlock: // GSD Control
                         exclusiveAccess.Text = "Configuring drive GSD objects...";
                         system.ConfigureV90Gsds();
 
@@ -1299,7 +1299,7 @@ namespace VELMETIX.ViewModels
 
                 progressBarStyle = "ProgressBarError";
                 
-                build.SetState(Types.Build.BuildState.ERROR, this.statusBar);
+                build.SetState(tiaOpennessLib.Build.BuildState.Failed, this.statusBar);
 
                 // Log files are named after the project and written to the project path.
                 if (createLogFileOnBuildError)
@@ -1310,7 +1310,7 @@ namespace VELMETIX.ViewModels
                 build.log.AddWithEndOfSection("Build cancelled");
 
                 progressBarStyle = "ProgressBarCancelled";
-                build.SetState(Types.Build.BuildState.CANCELLED, this.statusBar);
+                build.SetState(tiaOpennessLib.Build.BuildState.Cancelled, this.statusBar);
 
                 if (createLogFileOnBuildCancel)
                     build.log.CreateLogFile(system.project.name, system.project.path);
@@ -1319,7 +1319,7 @@ namespace VELMETIX.ViewModels
             {
                 // Add break line to end of messages in log to show job completion
                 build.log.AddWithEndOfSection("Build complete");
-                build.SetState(Types.Build.BuildState.FINISHED, this.statusBar);
+                build.SetState(tiaOpennessLib.Build.BuildState.Complete, this.statusBar);
 
                 if (createLogFileOnBuildSuccess)
                     build.log.CreateLogFile(system.project.name, system.project.path);
