@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Siemens.Engineering.SW.TechnologicalObjects.Motion;
 using tiaOpennessLib.Types;
 using tiaOpennessLib.Types.S120System;
@@ -40,8 +41,9 @@ namespace tiaOpennessLib.Tests
                 Assert.Contains("PnSendClock=4000000", saved);
 
                 var objects = system.plc.plcSoftware.TechnologicalObjectGroup.TechnologicalObjects.ToList();
-                Assert.Equal(new[] { "TO_Drive_1 TO_PositioningAxis V4.0", "TO_Drive_2 TO_SpeedAxis V4.0", "TO_Drive_3 TO_SynchronousAxis V4.0", "TO_Virtual 1 TO_PositioningAxis V4.0" },
-                    objects.Select(x => saved.Contains("TechnologicalObject \"" + x.Name + "\" " + x.OfSystemLibElement + " V4.0") ? x.Name + " " + x.OfSystemLibElement + " V4.0" : x.Name));
+                Assert.Equal(new[] { "TO_Drive_1 TO_PositioningAxis", "TO_Drive_2 TO_SpeedAxis", "TO_Drive_3 TO_SynchronousAxis", "TO_Virtual 1 TO_PositioningAxis" },
+                    objects.Select(x => x.Name + " " + x.OfSystemLibElement));
+                Assert.Equal(4, Regex.Matches(saved, "TechnologicalObject \"[^\"]+\" TO_\\w+ V4\\.0\n").Count);
                 Assert.Equal(105, objects[0].Parameters.Find("_Actor.Interface.Telegram").Value);
                 Assert.Equal(2, objects[0].Parameters.Find("Sensor[1].Type").Value);
                 Assert.Equal(2, objects[1].Parameters.Find("_Actor.Interface.Telegram").Value);
