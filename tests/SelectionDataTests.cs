@@ -41,7 +41,7 @@ namespace tiaOpennessLib.Tests
             Assert.Equal(new[] { "V1.8", "V2.0", "V2.1", "V2.5" }, PLC.GetAvailableS71500PlcFirmwareVersionsFromPlcOrderNo(Versions.V15, "6ES7 516-3AN01-0AB0").Select(x => x.Text));
             Assert.Equal(new[] { "V1.8", "V2.0", "V2.1" }, PLC.GetAvailableS71500PlcFirmwareVersionsFromPlcOrderNo(Versions.V14SP1, "6ES7 516-3AN01-0AB0").Select(x => x.Value));
             Assert.Throws<NullReferenceException>(() => PLC.GetAvailableS71500PlcFirmwareVersionsFromPlcOrderNo(Versions.V15, "6ES7 214-1AF40-0XB0"));
-            Assert.Throws<NullReferenceException>(() => PLC.GetAvailableS71500PlcFirmwareVersionsFromPlcOrderNo(Versions.V14SP1, "6ES7 511-1CK01-0AB0"));
+            Assert.Empty(PLC.GetAvailableS71500PlcFirmwareVersionsFromPlcOrderNo(Versions.V14SP1, "6ES7 511-1CK01-0AB0"));
         }
 
         [Fact]
@@ -78,7 +78,7 @@ namespace tiaOpennessLib.Tests
         public void ControlUnitFirmwareExistsForV15Only()
         {
             Assert.Equal(new[] { "V4.8", "V5.1", "V5.1.1" }, S120.GetAvailableControlUnitFirmwareVersionsFromControlUnit(Versions.V15, S120.controlUnits[0]).Select(x => x.Value));
-            Assert.Throws<NullReferenceException>(() => S120.GetAvailableControlUnitFirmwareVersionsFromControlUnit(Versions.V14SP1, S120.controlUnits[0]));
+            Assert.Empty(S120.GetAvailableControlUnitFirmwareVersionsFromControlUnit(Versions.V14SP1, S120.controlUnits[0]));
         }
 
         [Fact]

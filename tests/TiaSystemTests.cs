@@ -170,6 +170,7 @@ namespace tiaOpennessLib.Tests
                 first.singleMotorModules[0].motorOrderNo = "1FK7022-5AK71-1LG0";
                 var second = new S120DriveSystem(2);
                 second.controlUnit.ipAddress = "192.168.25.202";
+                second.lineModule.orderNo = "N/A";
                 second.AddSingleMotorModule(1, 1);
                 system.s120.Add(first);
                 system.s120.Add(second);
@@ -182,7 +183,7 @@ namespace tiaOpennessLib.Tests
                 var saved = tia.Save();
 
                 Assert.Equal(new[] { "Drive_1", "Line Module", "Motor Module_1", "Drive axis_1", "Motor Module_2", "Drive axis_2", "Drive axis_3" }, first.controlUnit.device.DeviceItems.Select(x => x.Name));
-                Assert.Equal(new[] { "Drive_2", "Line Module", "Motor Module_1", "Drive axis_1" }, second.controlUnit.device.DeviceItems.Select(x => x.Name));
+                Assert.Equal(new[] { "Drive_2", "Motor Module_1", "Drive axis_1" }, second.controlUnit.device.DeviceItems.Select(x => x.Name));
                 Assert.Equal("Motor", first.doubleMotorModules[0].motor2.Name);
                 Assert.Contains("  Item \"Drive axis_1\" \n    Item \"Motor\" OrderNumber:1FK7022-5AK71-1LG0\n", saved);
                 Assert.Contains("Interface IsochronousMode=True\n        Node Address=192.168.25.202 PnDeviceNameAutoGeneration=False PnDeviceName=drive_2 Subnet=\"PN/IE_1\"\n        IoConnector IoSystem=\"PROFINET_IO_System\"\n", saved);

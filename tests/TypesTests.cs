@@ -52,6 +52,9 @@ namespace tiaOpennessLib.Tests
             Assert.Equal("40kW BLM (6SL3130-1TE24-0Axx)", lineModule.description);
             lineModule.type = LineModuleType.ALM;
             Assert.Equal("6SL3130-7TE24-0Axx", lineModule.orderNo);
+            lineModule.orderNo = "";
+            Assert.Equal(LineModuleType.SLM, lineModule.type);
+            Assert.Equal("invalid part number", lineModule.description);
         }
 
         [Fact]

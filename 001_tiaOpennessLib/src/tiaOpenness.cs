@@ -48,6 +48,7 @@ namespace tiaOpennessLib
             // If the key is missing, the null path concatenates as empty and the file check below
             // fails, so null is returned.
             var rootDirectory = assemblyKey?.GetValue("Path") + "PublicAPI\\" + version;
+            assemblyKey?.Dispose();
             var fullPath = Path.Combine(rootDirectory, assemblyName);
             var defaultPath = Path.GetFullPath(fullPath);
 

@@ -194,9 +194,9 @@ namespace tiaOpennessLib.SelectionData
         }
 
         /// <summary>
-        /// The order number must exist in the S7-1200 catalogue and that CPU must have an entry for
-        /// the release; otherwise FirstOrDefault yields null and the dereference throws a
-        /// NullReferenceException.
+        /// The order number must exist in the S7-1200 catalogue; otherwise FirstOrDefault yields
+        /// null and the dereference throws a NullReferenceException. A CPU with no entry for the
+        /// release gives an empty list.
         /// </summary>
         public static IList<ComboBoxItem> GetAvailableS71200PlcFirmwareVersionsFromPlcOrderNo(Versions tiaPortalVersion, string orderNo)
         {
@@ -205,7 +205,7 @@ namespace tiaOpennessLib.SelectionData
 
             // Only the first entry for the release is used, so a second entry for the same release
             // would be ignored.
-            for (int i = 0; i < plcData.firmwareVersions.FirstOrDefault(x => x.tiaPortalVersion == tiaPortalVersion).firmwareVersions.Count; i++)
+            for (int i = 0; i < (plcData.firmwareVersions.FirstOrDefault(x => x.tiaPortalVersion == tiaPortalVersion)?.firmwareVersions.Count ?? 0); i++)
             {
                 // Prefixes "V" and uses the result as both text and value, e.g. "4.2" becomes
                 // "V4.2".
@@ -225,7 +225,7 @@ namespace tiaOpennessLib.SelectionData
             IList<ComboBoxItem> firmwareVersions = new List<ComboBoxItem>();
             SelectionItem plcData = PLC.s71500.FirstOrDefault(x => x.value == orderNo);
 
-            for (int i = 0; i < plcData.firmwareVersions.FirstOrDefault(x => x.tiaPortalVersion == tiaPortalVersion).firmwareVersions.Count; i++)
+            for (int i = 0; i < (plcData.firmwareVersions.FirstOrDefault(x => x.tiaPortalVersion == tiaPortalVersion)?.firmwareVersions.Count ?? 0); i++)
             {
                 // For example, a CPU with firmware list S71500_1 under V15 gives V1.8, V2.0, V2.1
                 // and V2.5, in that order.

@@ -32,9 +32,9 @@ namespace tiaOpennessLib.SelectionData
         public static IList<ComboBoxItem> GetAvailableControlUnitFirmwareVersionsFromControlUnit(Versions tiaPortalVersion, SelectionItem controlUnit)
         {
             IList<ComboBoxItem> list = new List<ComboBoxItem>();
-            // Throws NullReferenceException when the unit has no firmware for the tool version,
-            // for example V14SP1 with the table above.
-            for (int i = 0; i < controlUnit.firmwareVersions.FirstOrDefault(x => x.tiaPortalVersion == tiaPortalVersion).firmwareVersions.Count; i++)
+            // A unit with no firmware for the tool version, for example V14SP1 with the table
+            // above, gives an empty list.
+            for (int i = 0; i < (controlUnit.firmwareVersions.FirstOrDefault(x => x.tiaPortalVersion == tiaPortalVersion)?.firmwareVersions.Count ?? 0); i++)
             {
                 // Adds the "V" prefix here because these firmware strings are stored without it,
                 // unlike the V90 table. Example: "5.1.1" gives "V5.1.1".

@@ -104,11 +104,17 @@ namespace tiaOpennessLib.Types
 
         public void CreateBlockFromExternalSource(string path)
         {
-            // Every source is imported as "Temp_Source" and then deleted, so only one import can
-            // be active at a time.
+            // Every source is imported as "Temp_Source" and then deleted, even when generation
+            // fails, so only one import can be active at a time.
             Siemens.Engineering.SW.ExternalSources.PlcExternalSource myExternalSource = plcSoftware.ExternalSourceGroup.ExternalSources.CreateFromFile("Temp_Source", path);
-            myExternalSource.GenerateBlocksFromSource();
-            myExternalSource.Delete();
+            try
+            {
+                myExternalSource.GenerateBlocksFromSource();
+            }
+            finally
+            {
+                myExternalSource.Delete();
+            }
         }
 
         void CreateFunctionBlockFromExternalSource(string path)

@@ -194,8 +194,10 @@ namespace tiaOpennessLib.Types
 			foreach (var techObject in technologyObjects)
 			{
 				// Assumes every object name starts with a three-character prefix such as "TO_"; an
-				// unmatched drive is null and fails below.
+				// object that matches no drive is left as it is.
 				var drive = v90.FirstOrDefault(x => x.name == techObject.Name.Substring(3));
+				if (drive == null)
+					continue;
 
 				plc.SetTechnologyObjectParameters(techObject, drive);
 
@@ -266,9 +268,10 @@ namespace tiaOpennessLib.Types
 						break;
 					case AxisType.Synchronous:
 						// A synchronous axis uses the first positioning axis as master; with none,
-						// reading its name throws.
-						var masterName = v90.FirstOrDefault(x => x.axisType == AxisType.Position).name;
-						axisCalls += "\t\"db" + drive.name.Replace(" ", "_") + "\"(Master:=\"TO_" + masterName + "\", Slave:=\"TO_" + drive.name + "\");\n";
+						// it has nothing to follow and is not called.
+						var master = v90.FirstOrDefault(x => x.axisType == AxisType.Position);
+						if (master != null)
+							axisCalls += "\t\"db" + drive.name.Replace(" ", "_") + "\"(Master:=\"TO_" + master.name + "\", Slave:=\"TO_" + drive.name + "\");\n";
 						break;
 				}
 			}

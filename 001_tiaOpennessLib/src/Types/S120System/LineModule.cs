@@ -38,8 +38,9 @@ namespace tiaOpennessLib.Types.S120System
             {
                 _type = value;
 
-                // There is no length check here, so an order number shorter than 9 characters
-                // throws.
+                // An order number shorter than 9 characters has no type digit to rewrite.
+                if (orderNo.Length < 9)
+                    return;
                 StringBuilder newOrderNo = new StringBuilder(orderNo);
 
                 switch (_type)
@@ -95,8 +96,9 @@ namespace tiaOpennessLib.Types.S120System
         public void DecodeOrderNumber()
         {
             int newPowerRating = 0;
-            // Note: the power rating is in Kilowatts (kW)
-            switch (orderNo.Substring(11, 4))
+            // Note: the power rating is in Kilowatts (kW). A number too short to hold the code is
+            // padded, so it decodes as an invalid part number.
+            switch (orderNo.PadRight(15).Substring(11, 4))
             {
                 case "xx-x":
                     newPowerRating = 0;
@@ -142,7 +144,7 @@ namespace tiaOpennessLib.Types.S120System
             tiaOpennessLib.Enum.S120.LineModuleType newType;
             // Character 8 selects the type: 1 is BLM, 6 is SLM and 7 is ALM, with anything else
             // treated as SLM.
-            switch (orderNo.Substring(8, 1))
+            switch (orderNo.PadRight(15).Substring(8, 1))
             {
                 case "1":
                     newType = tiaOpennessLib.Enum.S120.LineModuleType.BLM;

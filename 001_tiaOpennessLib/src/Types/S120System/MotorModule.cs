@@ -131,6 +131,8 @@ namespace tiaOpennessLib.Types.S120System
                         break;
                 }
             }
+            else // any other length is an invalid part number
+                currentRating = -1;
             UpdateDescription();
         }
     }    
