@@ -954,10 +954,11 @@ namespace VELMETIX.ViewModels
 
 
         /// <summary>
-        /// Failures are written to build.log rather than thrown, so build must be assigned before
-        /// this is called. Only the first failing check is logged.
+        /// Failures are written to build.log and the status bar rather than thrown, and false is
+        /// returned, so build must be assigned before this is called. Only the first failing check
+        /// is logged.
         /// </summary>
-        private void UiFieldValidation()
+        private bool UiFieldValidation()
         {
             try
             {
@@ -971,10 +972,13 @@ namespace VELMETIX.ViewModels
                 {
                     throw new Exception("Please set the project location.");
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 build.log.Add(ex.Message);
+                this.statusBar.Set(ex.Message, "error");
+                return false;
             }
         }
 
@@ -987,6 +991,7 @@ namespace VELMETIX.ViewModels
 
             if (!string.IsNullOrWhiteSpace(folderSelect.SelectedPath))
                 defaultProjectLocation = folderSelect.SelectedPath;
+            folderSelect.Dispose();
         }
 
         private void BuildProjectCommand_Executed(object sender, EventArgs e)
@@ -994,8 +999,8 @@ namespace VELMETIX.ViewModels
             // Create new build
             build = new tiaOpennessLib.Build(system.project.name);
 
-            // Validate fields
-            UiFieldValidation();
+            // Validate fields; an invalid name or location stops the build before it starts
+            if (!UiFieldValidation()) return;
 
             // Is the project setup to standard?
             system.project.name = projectName;
@@ -1178,108 +1183,114 @@ namespace VELMETIX.ViewModels
                 return;
             }
 
-            // -----------------------------------------------------------------------
-            // Create project
-            // -----------------------------------------------------------------------
-            system.CreateNewProject();
-
-            // Progress
-            build.Update("create project");
-
-            // -----------------------------------------------------------------------
-            // Create hardware
-            // -----------------------------------------------------------------------
-            using (ExclusiveAccess exclusiveAccess = system.tiaPortal.ExclusiveAccess("Starting project build..."))
+            try
             {
-                exclusiveAccess.Text = "Creating PLC...";
-                system.CreatePLC(showTiaPortalUiDuringBuild);
-
-                // Progress
-                build.Update("create plc");
-
-                exclusiveAccess.Text = "Creating V90 drive systems...";
-                system.CreateV90Systems(showTiaPortalUiDuringBuild);
-
-                // Progress
-                build.Update("create v90");
-
-                // We need to network the plc first.
-                exclusiveAccess.Text = "Networking PLC...";
-                // The flag is true only for TechnologyObject, which the info text says needs
-                // isochronous Profinet.
-                system.NetworkPlc(showTiaPortalUiDuringBuild, v90AxisControlType == Enum.Axis.ControlType.TechnologyObject);
-
-                exclusiveAccess.Text = "Networking V90s...";
-                system.NetworkPlcAndV90s();
-
-                exclusiveAccess.Text = "Creating topology connections...";
-                system.ConnectPlcAndV90sInTopologyView(showTiaPortalUiDuringBuild);
-
-                // progress
-                build.Update("network devices");
-
-                // One control type applies to every drive. Any other control type skips block
-                // creation but still saves.
-                switch (v90AxisControlType)
-                {
-                    case Enum.Axis.ControlType.TechnologyObject:
-                        // progress
-                        exclusiveAccess.Text = "Creating technology objects...";
-                        system.CreateV90TechnologyObjects(tiaPortalVersion);
-
-                        // progress
-                        build.Update("create technology objects");
-
-                        // Configure the technology objects seeing as we dont have a default config file for V90 TO's
-                        // Progress
-                        exclusiveAccess.Text = "Configuring technology objects...";
-                        system.ConfigureV90TechnologyObjects();
-                        build.Update("configure technology objects");
-
-                        // Create function blocks
-                        exclusiveAccess.Text = "Creating function blocks for control of technology objects...";
-                        system.CreateV90TechnologyObjectFunctionBlocks(tiaPortalVersion, includeDemoRigHmiMappingFunction);
-
-                        // Progress
-                        build.Update("create TO function blocks");
-                        break;
-                    case Enum.Axis.ControlType.FunctionBlock: // GSD Control
-                        exclusiveAccess.Text = "Configuring drive GSD objects...";
-                        system.ConfigureV90Gsds();
-
-                        // Progress
-                        build.Update("configure drive gsd");
-
-                        exclusiveAccess.Text = "Creating function blocks for control of technology objects...";
-                        system.AddAndConfigureV90DriveLibFunctionBlocks();
-
-                        // Progress
-                        build.Update("create function blocks");
-                        break;
-                }
                 // -----------------------------------------------------------------------
-                // Save project
+                // Create project
                 // -----------------------------------------------------------------------
-                exclusiveAccess.Text = "Saving project...";
-                system.project.SaveProject();
+                system.CreateNewProject();
 
                 // Progress
-                build.Update("save project");
+                build.Update("create project");
 
-                // With the UI shown, the project stays open in the visible TIA Portal; with it
-                // hidden it is closed, and completion then offers the open-project button.
-                if (showTiaPortalUiDuringBuild == false)
+                // -----------------------------------------------------------------------
+                // Create hardware
+                // -----------------------------------------------------------------------
+                using (ExclusiveAccess exclusiveAccess = system.tiaPortal.ExclusiveAccess("Starting project build..."))
                 {
-                    system.project.CloseProject();
+                    exclusiveAccess.Text = "Creating PLC...";
+                    system.CreatePLC(showTiaPortalUiDuringBuild);
+
+                    // Progress
+                    build.Update("create plc");
+
+                    exclusiveAccess.Text = "Creating V90 drive systems...";
+                    system.CreateV90Systems(showTiaPortalUiDuringBuild);
+
+                    // Progress
+                    build.Update("create v90");
+
+                    // We need to network the plc first.
+                    exclusiveAccess.Text = "Networking PLC...";
+                    // The flag is true only for TechnologyObject, which the info text says needs
+                    // isochronous Profinet.
+                    system.NetworkPlc(showTiaPortalUiDuringBuild, v90AxisControlType == Enum.Axis.ControlType.TechnologyObject);
+
+                    exclusiveAccess.Text = "Networking V90s...";
+                    system.NetworkPlcAndV90s();
+
+                    exclusiveAccess.Text = "Creating topology connections...";
+                    system.ConnectPlcAndV90sInTopologyView(showTiaPortalUiDuringBuild);
 
                     // progress
-                    build.Update("close project");
-                }
-               
-            }
+                    build.Update("network devices");
 
-            // Reached only if every step above returned normally.
-            system.DisposeTIAPortalInstance();
+                    // One control type applies to every drive. Any other control type skips block
+                    // creation but still saves.
+                    switch (v90AxisControlType)
+                    {
+                        case Enum.Axis.ControlType.TechnologyObject:
+                            // progress
+                            exclusiveAccess.Text = "Creating technology objects...";
+                            system.CreateV90TechnologyObjects(tiaPortalVersion);
+
+                            // progress
+                            build.Update("create technology objects");
+
+                            // Configure the technology objects seeing as we dont have a default config file for V90 TO's
+                            // Progress
+                            exclusiveAccess.Text = "Configuring technology objects...";
+                            system.ConfigureV90TechnologyObjects();
+                            build.Update("configure technology objects");
+
+                            // Create function blocks
+                            exclusiveAccess.Text = "Creating function blocks for control of technology objects...";
+                            system.CreateV90TechnologyObjectFunctionBlocks(tiaPortalVersion, includeDemoRigHmiMappingFunction);
+
+                            // Progress
+                            build.Update("create TO function blocks");
+                            break;
+                        case Enum.Axis.ControlType.FunctionBlock: // GSD Control
+                            exclusiveAccess.Text = "Configuring drive GSD objects...";
+                            system.ConfigureV90Gsds();
+
+                            // Progress
+                            build.Update("configure drive gsd");
+
+                            exclusiveAccess.Text = "Creating function blocks for control of technology objects...";
+                            system.AddAndConfigureV90DriveLibFunctionBlocks();
+
+                            // Progress
+                            build.Update("create function blocks");
+                            break;
+                    }
+                    // -----------------------------------------------------------------------
+                    // Save project
+                    // -----------------------------------------------------------------------
+                    exclusiveAccess.Text = "Saving project...";
+                    system.project.SaveProject();
+
+                    // Progress
+                    build.Update("save project");
+
+                    // With the UI shown, the project stays open in the visible TIA Portal; with it
+                    // hidden it is closed, and completion then offers the open-project button.
+                    if (showTiaPortalUiDuringBuild == false)
+                    {
+                        system.project.CloseProject();
+
+                        // progress
+                        build.Update("close project");
+                    }
+               
+                }
+            }
+            finally
+            {
+                // Runs whether the steps above returned normally or threw, so a failed build
+                // leaves no TIA Portal instance behind.
+                system.DisposeTIAPortalInstance();
+            }
 
             // Progress
             build.Update("dispose tia");
