@@ -38,8 +38,8 @@ namespace tiaOpennessLib.SelectionData
             {
                 // Adds the "V" prefix here because these firmware strings are stored without it,
                 // unlike the V90 table. Example: "5.1.1" gives "V5.1.1".
-                var v900n = "V" + controlUnit.firmwareVersions.FirstOrDefault(x => x.tiaPortalVersion == tiaPortalVersion).firmwareVersions[i];
-                list.Add(new ComboBoxItem(v900n, v900n));
+                var firmwareVersion = "V" + controlUnit.firmwareVersions.FirstOrDefault(x => x.tiaPortalVersion == tiaPortalVersion).firmwareVersions[i];
+                list.Add(new ComboBoxItem(firmwareVersion, firmwareVersion));
             }
             return list;
         }

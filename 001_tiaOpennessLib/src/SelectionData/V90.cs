@@ -145,9 +145,9 @@ namespace tiaOpennessLib.SelectionData
             // every pass of the loop.
             for (int i = 0; i < selections.FirstOrDefault(x=> x.value == orderNo).firmwareVersions.FirstOrDefault(x=>x.tiaPortalVersion == tiaPortalVersion).firmwareVersions.Count; i++)
             {
-                string v900n = selections.FirstOrDefault(x => x.value == orderNo).firmwareVersions.FirstOrDefault(x => x.tiaPortalVersion == tiaPortalVersion).firmwareVersions[i];
+                string firmwareVersion = selections.FirstOrDefault(x => x.value == orderNo).firmwareVersions.FirstOrDefault(x => x.tiaPortalVersion == tiaPortalVersion).firmwareVersions[i];
                 // Firmware strings already start with "V", so text and value are the same.
-                list.Add(new ComboBoxItem(v900n, v900n));
+                list.Add(new ComboBoxItem(firmwareVersion, firmwareVersion));
             }
             return list;
         }
