@@ -24,8 +24,7 @@ namespace tiaOpennessLib
         /// </summary>
         public static void AssemblyResolve(Versions tiaPortalVersion)
         {
-            var domain = AppDomain.CurrentDomain;
-            domain.AssemblyResolve += (sender, args) => MyResolver(sender, args, tiaPortalVersion);
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) => MyResolver(sender, args, tiaPortalVersion);
         }
 
         private static Assembly MyResolver(object sender, ResolveEventArgs args, Versions tiaPortalVersion)

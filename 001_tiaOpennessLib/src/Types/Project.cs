@@ -55,8 +55,7 @@ namespace tiaOpennessLib.Types
 
             // Normalises fullPath in place, so later readers see the absolute form.
             fullPath = System.IO.Path.GetFullPath(fullPath);
-            bool output = System.IO.File.Exists(fullPath);
-            return output;
+            return System.IO.File.Exists(fullPath);
         }
 
         public bool SaveProject()
